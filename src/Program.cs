@@ -6,7 +6,7 @@ namespace Generate_Diagrams
 {
     class Program
     {
-        private static string EagleExePath = @"C:\EAGLE-7.6.0\bin\eagle.exe";
+        private static string EagleExePath = Environment.GetEnvironmentVariable("EAGLE_EXE") ?? @"C:\EAGLE-7.6.0\bin\eagle.exe";
 
         static void Main(string[] args)
         {
